@@ -1,0 +1,11 @@
+namespace SpotLib
+{
+    /// <summary>
+    /// Radio technology. Rfid is the default value, zero.
+    /// </summary>
+    public enum TechnologyType
+    {
+        Rfid, 
+        Bluetooth
+    }
+}
