@@ -68,21 +68,7 @@ namespace SpotLib
     {
       if (payload == null)
         return;
-      // Two payload formats: ones with "technology" carry code, type, protocol and technology
-      // separately; the others carry only item_code and item_codetype, from which type may also
-      // fill protocol and technology.
-      if (payload["technology"] != null)
-      {
-        Item.Code = (string)payload["code"];
-        Item.SetCodeTypeFromString((string)payload["type"]);
-        Item.SetCodeProtocolFromString((string)payload["protocol"]);
-        Item.SetCodeTechnologyFromString((string)payload["technology"]);
-      }
-      else
-      {
-        Item.Code = (string)payload["item_code"];
-        Item.SetCodeTypeFromString((string)payload["item_codetype"]);
-      }
+      Item.Init(payload);
       // These explicit casts throw if the key is missing or null, leaving the hit partly filled.
       AntennaNumber = (UInt32)payload["antenna"];
       RSSI = (Int32)payload["signal_strength"];

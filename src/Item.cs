@@ -71,6 +71,27 @@ namespace SpotLib
       return hash;
     }
 
+    /// <summary>
+    /// Two payload formats: ones with "technology" carry code, type, protocol and technology
+    /// separately; the others carry only item_code and item_codetype, from which type may also
+    /// fill protocol and technology.
+    /// </summary>
+    internal void Init(JToken payload)
+    {
+      if (payload["technology"] != null)
+      {
+        Code = (string)payload["code"];
+        SetCodeTypeFromString((string)payload["type"]);
+        SetCodeProtocolFromString((string)payload["protocol"]);
+        SetCodeTechnologyFromString((string)payload["technology"]);
+      }
+      else
+      {
+        Code = (string)payload["item_code"];
+        SetCodeTypeFromString((string)payload["item_codetype"]);
+      }
+    }
+
     internal void SetCodeTypeFromString(string type)
     {
       // The two long names set protocol and technology as well as type; the short names set only

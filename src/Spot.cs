@@ -1,4 +1,3 @@
-using SpotLib.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -682,6 +681,33 @@ namespace SpotLib
                 Hit hit = new Hit();
                 try { hit.Init(payload); } catch (Microsoft.CSharp.RuntimeBinder.RuntimeBinderException) { return; }
                 _apiEvent.OnRawHit(new RawHitEvent(_id, hit.Copy()));
+            }
+        }
+
+        /// <summary>
+        /// Will fire an event to the API that an item has been updated by the spot, with the count
+        /// of presences that go with the item
+        /// </summary>
+        public void OnItemUpdate(JToken payload)
+        {
+            if (payload != null && payload.Type == JTokenType.Object)
+            {   // Payload from spot is valid
+                Item item = new Item();
+                try { item.Init(payload); } catch (ArgumentException) { return; }
+
+                // Every property that does not name the item, such as "uwb_devices", is extended data
+                string[] itemFields = { "code", "type", "protocol", "technology", "item_code", "item_codetype" };
+                foreach (JProperty property in ((JObject)payload).Properties().Where(p => !itemFields.Contains(p.Name)))
+                {
+                    item.ExtendedData[property.Name] = property.Value;
+                }
+
+                uint count;
+                lock (_presenceDict)
+                {
+                    count = (uint)_presenceDict.Values.Count(p => p.Item.Equals(item));
+                }
+                _apiEvent.OnItem(new ItemEvent(_id, ItemEventType.Update, item, count));
             }
         }
 

@@ -43,7 +43,7 @@ namespace SpotLib
     public bool ant_presence;
     public UInt32 ant_report_ds;
     public UInt32 mux_type;
-    public Object control_schema;
+    public dynamic control_schema;
 
     public SpotConfig()
     {

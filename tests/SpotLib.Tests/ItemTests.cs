@@ -1,0 +1,25 @@
+using SpotLib;
+using Xunit;
+
+namespace SpotLib.Tests
+{
+    public class ItemTests
+    {
+        [Fact]
+        public void ItemUpdateCarriesExtendedDataAndPresenceCount()
+        {
+            using (var device = new Device(18081))
+            {
+                device.Post("['presence','create',{'item_code':'000010a0','item_codetype':'smarttag','time_started':'2017-08-03T10:00:00Z','time_last':'2017-08-03T10:00:01Z','proximity':'near','hold_delay_s':3}]",
+                    "['item','updated',{'item_code':'000010a0','item_codetype':'smarttag','uwb_devices':{'dev_id_1':{'distance':{'value':123,'units':'cm'}}}}]");
+
+                var e = device.Next<ItemEvent>();
+                Assert.Equal(23, e.SpotId);
+                Assert.Equal("000010a0", e.Item.Code);
+                Assert.Equal(ItemCodeType.Smarttag, e.Item.CodeType);
+                Assert.Equal(123, (int)e.Item.ExtendedData["uwb_devices"]["dev_id_1"]["distance"]["value"]);
+                Assert.Equal(1u, e.PresencesCount);
+            }
+        }
+    }
+}
