@@ -218,6 +218,7 @@ namespace SpotLib
                 elementsOnlyKeys.Add(element.Key);
             }
 
+            elementsOnlyKeys.Sort();
             return elementsOnlyKeys;
         }
 

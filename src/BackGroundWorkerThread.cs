@@ -132,6 +132,7 @@ namespace SpotLib
       {
       case "create":
         spot.OnCreate(msg.Payload);
+        _messagesQueue.Enqueue(new SpotMessage(spot.Id, "config", "get", null));
         break;
       case "update":
         spot.OnUpdate(msg.Payload);

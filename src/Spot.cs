@@ -679,7 +679,7 @@ namespace SpotLib
             if (payload != null && payload.Type == JTokenType.Object)
             {   // Payload from spot is valid
                 Hit hit = new Hit();
-                try { hit.Init(payload); } catch (Microsoft.CSharp.RuntimeBinder.RuntimeBinderException) { return; }
+                try { hit.Init(payload); } catch (ArgumentException) { return; }
                 _apiEvent.OnRawHit(new RawHitEvent(_id, hit.Copy()));
             }
         }
@@ -745,8 +745,8 @@ namespace SpotLib
                 }
 
                 Presence presence = new Presence();
-                // A payload whose fields do not bind is skipped silently, with no event raised.
-                try { presence.Init(Presence.InitType.Create, antennaPresence, payload); } catch (Microsoft.CSharp.RuntimeBinder.RuntimeBinderException) { return; }
+                // A payload whose fields cannot be read is skipped silently, with no event raised.
+                try { presence.Init(Presence.InitType.Create, antennaPresence, payload); } catch (ArgumentException) { return; }
 
                 // Presences are keyed by their hash, so a repeated create for the same tag
                 // replaces the entry and raises another Create event.
@@ -911,7 +911,7 @@ namespace SpotLib
                                 }
                                 else
                                 {   // this could potentially happen if the same antenna number is used by RFID, PMDA and 3GAN
-                                    // This exception is not a binder exception, so it is not
+                                    // This exception is not an ArgumentException, so it is not
                                     // caught below and leaves this method.
                                     throw new Exception(String.Format("Error: Multiple antennas sharing the same number: {0}.", antennaNo));
                                 }
@@ -922,7 +922,7 @@ namespace SpotLib
                     } // end lock
                 }
             }
-            catch (Microsoft.CSharp.RuntimeBinder.RuntimeBinderException) { return; }
+            catch (ArgumentException) { return; }
         }
 
         /// <summary>
@@ -932,9 +932,9 @@ namespace SpotLib
         {
             if(status != null && status.Type == JTokenType.Object)
             {
-                // A status with online false does not refresh the timestamp, so the spot will time
-                // out after 8 seconds.
-                if ((bool)status["online"] == true)
+                // A status with online false or missing does not refresh the timestamp, so the spot
+                // will time out after 8 seconds.
+                if ((bool?)status["online"] == true)
                 {
                     _timeUpdated = DateTime.Now;
                 }
@@ -988,7 +988,7 @@ namespace SpotLib
                 _config.antenna_disable_mask = (uint)config["antenna_disable_mask"];
                 _config.control_schema = config["control_schema"];
             }
-            catch (Microsoft.CSharp.RuntimeBinder.RuntimeBinderException) { }
+            catch (ArgumentException) { }
 
             // Runs even if reading the config stopped partway, so antenna states follow whatever
             // mask and SWR limit were read.
@@ -1129,7 +1129,7 @@ namespace SpotLib
             else if(query.Count() == 0) // no similar value in Link
             { // uses a free brain sense slot to set your value on
                 // A new link takes the first free sense and records it in the control schema,
-                // which is sent as a config change; the value given is not stored in this case.
+                // which is sent as a config change; the value is then sent as a sense change.
                 var query2 = _brainSenseList.Where(a => a.Link == string.Empty);
                 if (query2.Count() > 0) // free found
                 {
@@ -1138,6 +1138,8 @@ namespace SpotLib
 
                     _config.control_schema.links[link]=freeBrainSense.Key; // save the best "match" from the control_schema combination input/output
                     _configHasChanged = true;
+                    freeBrainSense.Value = (int)value;
+                    _brainSenseChanged = true;
                 } 
                 else
                 {

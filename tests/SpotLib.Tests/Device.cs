@@ -21,11 +21,13 @@ namespace SpotLib.Tests
 
         public readonly API Api;
         public readonly BlockingCollection<EventArgs> Events = new BlockingCollection<EventArgs>();
-        readonly string _url;
+        readonly int _port;
+        readonly int _id;
 
         public Device(int port, int id = 23)
         {
-            _url = "http://127.0.0.1:" + port + "/api/spots/" + id;
+            _port = port;
+            _id = id;
             Api = new API(port);
             Api.Spot += (s, e) => Events.Add(e);
             Api.Presence += (s, e) => Events.Add(e);
@@ -42,11 +44,25 @@ namespace SpotLib.Tests
         /// <summary>Posts the messages in one body, each followed by a blank line; returns the reply.</summary>
         public string Post(params string[] messages)
         {
+            return PostAs(_id, messages);
+        }
+
+        public string PostAs(int id, params string[] messages)
+        {
             using (var client = new WebClient())
             {
                 client.Headers[HttpRequestHeader.ContentType] = "text/x-dalreren-events";
-                return client.UploadString(_url, messages.Length == 0 ? "" : Json(string.Join("\n\n", messages) + "\n\n"));
+                return client.UploadString("http://127.0.0.1:" + _port + "/api/spots/" + id, messages.Length == 0 ? "" : Json(string.Join("\n\n", messages) + "\n\n"));
             }
+        }
+
+        /// <summary>Waits up to five seconds for the condition.</summary>
+        public static bool Until(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(5))
+                System.Threading.Thread.Sleep(20);
+            return condition();
         }
 
         /// <summary>Keeps posting keep-alives until a reply holds what is wanted.</summary>
