@@ -27,9 +27,9 @@ namespace SpotLib.Tests
 
                 Assert.False(device.Next<SpotEvent>(12).IsConnected);
                 Assert.False(device.Api.IsConnected(23));
-                Dictionary<int, Presence> presences;
-                Assert.True(device.Api.GetPresences(23, out presences));
-                Assert.Empty(presences);
+                Dictionary<int, Presence> presences = null;
+                // The event is raised before the presences are dropped.
+                Assert.True(Device.Until(() => device.Api.GetPresences(23, out presences) && presences.Count == 0));
             }
         }
 

@@ -1,0 +1,61 @@
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using SpotLib;
+using Xunit;
+
+namespace SpotLib.Tests
+{
+    public class ClientModeTests
+    {
+        static string Read(NetworkStream stream)
+        {
+            var buffer = new byte[4096];
+            string received = "";
+            while (!received.EndsWith("\n\n"))
+                received += Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
+            return received;
+        }
+
+        static void Write(NetworkStream stream, string message)
+        {
+            byte[] data = Encoding.ASCII.GetBytes(Device.Json(message) + "\n\n");
+            stream.Write(data, 0, data.Length);
+        }
+
+        [Fact]
+        public void ConnectsToTheSpotAndStopsConnectedOrNot()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 18082);
+            listener.Start();
+            var api = new API("127.0.0.1", 18082);
+            var spotEvents = new BlockingCollection<SpotEvent>();
+            api.Spot += (s, e) => spotEvents.Add((SpotEvent)e);
+            api.Init();
+            var accept = listener.AcceptTcpClientAsync();
+            Assert.True(accept.Wait(10000));
+            using (TcpClient client = accept.Result)
+            {
+                NetworkStream stream = client.GetStream();
+                stream.ReadTimeout = 5000;
+                Write(stream, Device.SpotCreate);
+                Assert.Equal("[\"config\", \"get\", null]\n\n", Read(stream));
+                Write(stream, "['config','create'," + Device.Config + "]");
+                SpotEvent online;
+                Assert.True(spotEvents.TryTake(out online, 5000));
+                Assert.Equal(23, online.SpotId);
+                Assert.True(online.IsConnected);
+
+                api.DeInit();
+                Assert.False(api.IsInit);
+            }
+            listener.Stop();
+
+            var unconnected = new API("127.0.0.1", 18092);
+            unconnected.Init();
+            unconnected.DeInit();
+            Assert.False(unconnected.IsInit);
+        }
+    }
+}
