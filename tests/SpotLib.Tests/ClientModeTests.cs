@@ -33,9 +33,8 @@ namespace SpotLib.Tests
             var spotEvents = new BlockingCollection<SpotEvent>();
             api.Spot += (s, e) => spotEvents.Add((SpotEvent)e);
             api.Init();
-            var accept = listener.AcceptTcpClientAsync();
-            Assert.True(accept.Wait(10000));
-            using (TcpClient client = accept.Result)
+            Assert.True(listener.Server.Poll(10000000, SelectMode.SelectRead));
+            using (TcpClient client = listener.AcceptTcpClient())
             {
                 NetworkStream stream = client.GetStream();
                 stream.ReadTimeout = 5000;
