@@ -68,10 +68,10 @@ namespace SpotLib.Tests
         }
 
         /// <summary>Keeps posting keep-alives until a reply holds what is wanted.</summary>
-        public string Receive(string wanted, int seconds = 5)
+        public string Receive(string wanted)
         {
             var watch = Stopwatch.StartNew();
-            while (watch.Elapsed < TimeSpan.FromSeconds(seconds))
+            while (watch.Elapsed < TimeSpan.FromSeconds(5))
             {
                 string reply = Post();
                 if (reply.Contains(Json(wanted)))
