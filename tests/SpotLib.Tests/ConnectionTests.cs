@@ -22,7 +22,7 @@ namespace SpotLib.Tests
                 Assert.Equal(new List<int> { 23 }, device.Api.GetSpotIDs());
                 Assert.Equal(1, device.Api.GetSpotCount());
 
-                device.Post("['presence','create',{'item_code':'000010a0','item_codetype':'smarttag','time_started':'2017-08-03T10:00:00Z','time_last':'2017-08-03T10:00:01Z','proximity':'near','hold_delay_s':3}]");
+                device.Post(Device.PresenceCreate);
                 device.Next<PresenceEvent>();
 
                 Assert.False(device.Next<SpotEvent>(12).IsConnected);

@@ -18,6 +18,7 @@ namespace SpotLib.Tests
             "'rfid_hysteresis':5,'rfid_near':-500,'rfid_immediate':-400,'rfid_max_window_size':10,'bt_hysteresis':5,'bt_near':-500,'bt_immediate':-400," +
             "'bt_max_window_size':10,'auto_hold_delay':true,'fixed_hold_delay_s':4,'max_antenna_swr':30,'ant_presence':false,'ant_report_ds':0," +
             "'antenna_disable_mask':4,'control_schema':{'links':{'rd':'bs1'}}}";
+        public const string PresenceCreate = "['presence','create',{'item_code':'000010a0','item_codetype':'smarttag','time_started':'2017-08-03T10:00:00Z','time_last':'2017-08-03T10:00:01Z','proximity':'far','hold_delay_s':3}]";
 
         public readonly API Api;
         public readonly BlockingCollection<EventArgs> Events = new BlockingCollection<EventArgs>();

@@ -10,7 +10,7 @@ namespace SpotLib.Tests
         {
             using (var device = new Device(18081))
             {
-                device.Post("['presence','create',{'item_code':'000010a0','item_codetype':'smarttag','time_started':'2017-08-03T10:00:00Z','time_last':'2017-08-03T10:00:01Z','proximity':'near','hold_delay_s':3}]",
+                device.Post(Device.PresenceCreate,
                     "['item','updated',{'item_code':'000010a0','item_codetype':'smarttag','uwb_devices':{'dev_id_1':{'distance':{'value':123,'units':'cm'}}}}]");
 
                 var e = device.Next<ItemEvent>();

@@ -6,7 +6,7 @@ namespace SpotLib.Tests
 {
     public class PresenceTests
     {
-        const string Create = "['presence','create',{'item_code':'000010a0','item_codetype':'smarttag','time_started':'2017-08-03T10:00:00Z','time_last':'2017-08-03T10:00:01Z','proximity':'far','hold_delay_s':3}]";
+        const string Create = Device.PresenceCreate;
 
         static string Presence(string action, string code, string proximity = "near")
         {

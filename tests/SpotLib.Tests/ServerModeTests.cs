@@ -45,7 +45,7 @@ namespace SpotLib.Tests
         {
             using (var device = new Device(18090))
             {
-                string presence = "['presence','create',{'item_code':'CODE','item_codetype':'tag','time_started':'2017-08-03T10:00:00Z','time_last':'2017-08-03T10:00:00Z','proximity':'near','hold_delay_s':3}]";
+                string presence = Device.PresenceCreate.Replace("000010a0", "CODE");
                 device.Post("['spot','create',{'spot_id':296928}]", presence.Replace("CODE", "a1"), "[1,2]", presence.Replace("CODE", "a2"));
                 var first = device.Next<PresenceEvent>();
                 Assert.Equal(296928, first.SpotId);
