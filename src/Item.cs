@@ -56,6 +56,11 @@ namespace SpotLib
       return x != null && x.Code == Code && x.CodeType == CodeType && x.CodeProtocol == CodeProtocol && x.CodeTechnology == CodeTechnology;
     }
 
+    public override bool Equals(object obj)
+    {
+      return Equals(obj as Item);
+    }
+
     /// <summary>
     /// Combines the same fields as Equals. Arithmetic is unchecked by default, so overflow wraps
     /// instead of throwing. Code must not be null or this throws.

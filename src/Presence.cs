@@ -87,6 +87,11 @@ namespace SpotLib
       return x != null && Item.Equals(x.Item) && x.Type == Type && x.AntennaNumber == AntennaNumber;
     }
 
+    public override bool Equals(object obj)
+    {
+      return Equals(obj as Presence);
+    }
+
     public override int GetHashCode()
     {
       int hash = 13;

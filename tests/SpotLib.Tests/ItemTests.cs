@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using SpotLib;
 using Xunit;
 
@@ -19,6 +21,10 @@ namespace SpotLib.Tests
                 Assert.Equal(ItemCodeType.Smarttag, e.Item.CodeType);
                 Assert.Equal(123, (int)e.Item.ExtendedData["uwb_devices"]["dev_id_1"]["distance"]["value"]);
                 Assert.Equal(1u, e.PresencesCount);
+
+                Dictionary<int, Presence> presences;
+                device.Api.GetPresences(23, out presences);
+                Assert.Contains(e.Item, new HashSet<Item>(presences.Values.Select(p => p.Item)));
             }
         }
     }

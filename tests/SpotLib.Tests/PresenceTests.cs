@@ -40,6 +40,7 @@ namespace SpotLib.Tests
                 var updated = device.Next<PresenceEvent>();
                 Assert.Equal(PresenceEventType.Update, updated.Type);
                 Assert.Equal(ProximityType.Near, updated.Presence.Proximity);
+                Assert.Contains(updated.Presence, new HashSet<Presence> { created.Presence });
 
                 device.Post(Presence("delete", "000010a0"));
                 Assert.Equal(PresenceEventType.Delete, device.Next<PresenceEvent>().Type);
