@@ -110,15 +110,25 @@ namespace SpotLib
 
             // Server mode listens on _port for Spots that connect in. Client mode connects out to
             // _serverAddress:_port. The constructor that was used fixes which mode applies.
-            if (_runInServerMode)
-            {   
-                _spotComTcpServer = new SpotComTcpServer(ref _receivedMessagesQueue, ref _messagesQueue, _port);
-                _spotComTcpServer.Start();
-            }
-            else
+            try
             {
-                _spotComTcpClient = new SpotComTcpClient(ref _receivedMessagesQueue, ref _messagesQueue, _serverAddress, _port);
-                _spotComTcpClient.Start();
+                if (_runInServerMode)
+                {   
+                    _spotComTcpServer = new SpotComTcpServer(ref _receivedMessagesQueue, ref _messagesQueue, _port);
+                    _spotComTcpServer.Start();
+                }
+                else
+                {
+                    _spotComTcpClient = new SpotComTcpClient(ref _receivedMessagesQueue, ref _messagesQueue, _serverAddress, _port);
+                    _spotComTcpClient.Start();
+                }
+            }
+            catch
+            {
+                // The worker is stopped again, so a later Init does not leave it running beside
+                // the next one.
+                _backgroundWorker.RequestStop();
+                throw;
             }
 
             // The flag is set only after everything has started. If any constructor or Start call

@@ -58,8 +58,9 @@ namespace SpotLib
                 _thread = new System.Threading.Thread(doWork);
                 _thread.Name = _name;
                 _thread.IsBackground = true;
-                _thread.Start();
+                // Set before the thread starts, so a loop that ends at once clears it for good.
                 _isRunning = true;
+                _thread.Start();
             }
             return _isRunning;
         }
