@@ -77,6 +77,11 @@ namespace SpotLib
                     throw new Exception("Access is denied. Please grand permissions to the URL. See API constructor documentation.", ex);
                 }
             }
+            catch (System.Net.Sockets.SocketException)
+            {
+                // Mono reports a port in use this way; like the listener errors above other than
+                // access denied, it is dropped and the next loop tries again.
+            }
             finally
             {
                 _listener.Close();
@@ -158,40 +163,47 @@ namespace SpotLib
                     }
                     catch (HttpListenerException)
                     {
+                        context.Response.Abort();
                         return;
                     }
 
                     if (requestString != null && requestString as string != null)
                     {
                         _parser.Decode(spotId, requestString, out newSpotID);
+                        // The reply goes to the ID the body's spot create gave, if it gave another.
+                        spotId = newSpotID;
                     }
-                    while (_messageQueue.Count() > 0)
+                    // Requests are handled on pool threads, one beside another.
+                    lock (_spotRequests)
                     {
-                        SpotMessage m;
-                        if (_messageQueue.TryDequeue(out m))
+                        while (_messageQueue.Count() > 0)
                         {
-                            if (!_spotRequests.ContainsKey(m.SpotID))
+                            SpotMessage m;
+                            if (_messageQueue.TryDequeue(out m))
                             {
-                                _spotRequests[m.SpotID] = new List<SpotMessage>();
+                                if (!_spotRequests.ContainsKey(m.SpotID))
+                                {
+                                    _spotRequests[m.SpotID] = new List<SpotMessage>();
+                                }
+                                _spotRequests[m.SpotID].Add(m);
                             }
-                            _spotRequests[m.SpotID].Add(m);
-                        }
-                        else
-                        {
-                            break;
-                        }
-                    }
-                    if (_spotRequests.ContainsKey(spotId))
-                    {
-                        List<SpotMessage> ml = _spotRequests[spotId];
-                        if (ml.Count > 0)
-                        {
-                            SpotMessage nextMessage = ml[0];
-                            string msgStr;
-                            if (_parser.Encode(nextMessage, out msgStr))
+                            else
                             {
-                                responseString = msgStr;
-                                ml.RemoveAt(0);
+                                break;
+                            }
+                        }
+                        if (_spotRequests.ContainsKey(spotId))
+                        {
+                            List<SpotMessage> ml = _spotRequests[spotId];
+                            if (ml.Count > 0)
+                            {
+                                SpotMessage nextMessage = ml[0];
+                                string msgStr;
+                                if (_parser.Encode(nextMessage, out msgStr))
+                                {
+                                    responseString = msgStr;
+                                    ml.RemoveAt(0);
+                                }
                             }
                         }
                     }
@@ -213,7 +225,7 @@ namespace SpotLib
 
                 context.Response.ContentLength64 = buffer.Length;
                 context.Response.SendChunked = false;
-                context.Response.Headers.Add(HttpResponseHeader.ContentType, "x-dalreren-events");
+                context.Response.Headers.Add(HttpResponseHeader.ContentType, "text/x-dalreren-events");
                 try
                 {
                     context.Response.OutputStream.Write(buffer, 0, buffer.Length);
@@ -222,6 +234,7 @@ namespace SpotLib
                 }
                 catch (HttpListenerException)
                 {
+                    context.Response.Abort();
                     return;
                 }
             }

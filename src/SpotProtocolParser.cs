@@ -90,7 +90,8 @@ namespace SpotLib
 
     /// <summary>
     /// Returns false on the first part that is not a three-element array with string resource and
-    /// action. Parts before it are already queued, and the rest are skipped.
+    /// action, or is a spot create without spot_id. Parts before it are already queued, and the
+    /// rest are skipped.
     /// </summary>
     public bool Decode(int spotID, string data, out int correctedSpotID)
     {
@@ -115,10 +116,20 @@ namespace SpotLib
         }
         else
         {
-          // Malformed JSON throws here rather than returning false.
-          var decoded = JsonConvert.DeserializeObject(dataPart);
+          // Malformed JSON, like any other part that is not a message, stops here and returns false.
+          // A number, string or null comes back as no JToken, and is not a message either.
+          JToken decoded;
+          try
+          {
+            decoded = JsonConvert.DeserializeObject(dataPart) as JToken;
+          }
+          catch (JsonException)
+          {
+            ret = false;
+            break;
+          }
 
-          if (((JToken)decoded).Type == JTokenType.Array)
+          if (decoded != null && ((JToken)decoded).Type == JTokenType.Array)
           {
             // Array structure should be: [resource, action, payload];
             if (((JToken)decoded).Count() == 3)
@@ -134,13 +145,19 @@ namespace SpotLib
                 // correctedSpotID.
                 if (res.ToString() == "spot" && act.ToString() == "create")
                 {
-                  // Change the spotID according to spot_id value in payload!!!
-                  int id = (int)pay["spot_id"];
+                  // Change the spotID according to spot_id value in payload!!! A spot create
+                  // without one is not a message either.
+                  int? id = pay.Type == JTokenType.Object ? (int?)pay["spot_id"] : null;
+                  if (id == null)
+                  {
+                    ret = false;
+                    break;
+                  }
 
                   if (spotID != id)
                   {
-                    spotID = id;
-                    correctedSpotID = id;
+                    spotID = (int)id;
+                    correctedSpotID = (int)id;
                   }
                 }
                 SpotMessage spotMessage = new SpotMessage(spotID, res.ToObject<string>(), act.ToObject<string>(), pay);

@@ -35,8 +35,13 @@ namespace SpotLib.Tests
             Api.Item += (s, e) => Events.Add(e);
             Api.RawHit += (s, e) => Events.Add(e);
             Api.Init();
-            // The listener starts on its own thread: wait until it answers.
-            Until(() => { try { new WebClient().DownloadString("http://127.0.0.1:" + port + "/api/spots/"); return true; } catch (WebException) { return false; } });
+            Answers(port);
+        }
+
+        /// <summary>The listener starts on its own thread: waits until it answers.</summary>
+        public static bool Answers(int port)
+        {
+            return Until(() => { try { new WebClient().DownloadString("http://127.0.0.1:" + port + "/api/spots/"); return true; } catch (WebException) { return false; } });
         }
 
         public static string Json(string message)

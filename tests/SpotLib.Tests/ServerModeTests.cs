@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using SpotLib;
 using Xunit;
 
@@ -50,11 +52,30 @@ namespace SpotLib.Tests
                 var first = device.Next<PresenceEvent>();
                 Assert.Equal(296928, first.SpotId);
                 Assert.Equal("a1", first.Presence.Item.Code);
+                // The reply is the next message for the ID in the body.
+                Assert.Equal(Device.Json("['config', 'get', null]\n\n"), device.Post("['spot','create',{'spot_id':296928}]"));
 
+                // Malformed JSON and a spot create without an ID are answered and stop the body too.
+                Assert.Equal("", device.Post("['presence',", presence.Replace("CODE", "a2")));
+                Assert.Equal("", device.Post("['spot','create',null]", presence.Replace("CODE", "a2")));
                 device.PostAs(296928, presence.Replace("CODE", "a3"));
                 Assert.Equal("a3", device.Next<PresenceEvent>().Presence.Item.Code);
                 Assert.Equal(new List<int> { 296928 }, device.Api.GetSpotIDs());
             }
+        }
+
+        [Fact]
+        public void ListensOnceItsPortIsFree()
+        {
+            var taken = new TcpListener(IPAddress.Any, 18100);
+            taken.Start();
+            var api = new API(18100);
+            api.Init();
+            // Its first tries meet the port taken.
+            Thread.Sleep(500);
+            taken.Stop();
+            Assert.True(Device.Answers(18100));
+            api.DeInit();
         }
     }
 }
