@@ -39,7 +39,7 @@ namespace SpotLib
 
         protected override void exitHandler()
         {
-            if (_client != null && _client.Connected)
+            if (_client != null)
             {
                 _stream.Close();
                 _client.Close();
@@ -111,7 +111,9 @@ namespace SpotLib
                         if (_messageQueue.Count() > 0)
                         {
                             SpotMessage m;
-                            if (_messageQueue.TryDequeue(out m))
+                            // The message leaves the queue once it is written, so one whose write
+                            // fails goes out again on the next connection.
+                            if (_messageQueue.TryPeek(out m))
                             {
                                 string str;
 
@@ -126,6 +128,7 @@ namespace SpotLib
                                         {
                                             _stream.Write(data, 0, data.Length);
                                             _stream.Flush();
+                                            _messageQueue.TryDequeue(out m);
                                         }
                                         catch (Exception)
                                         {
@@ -175,42 +178,44 @@ namespace SpotLib
         {
 
             NetworkStream stream = (NetworkStream)ar.AsyncState;
-            while (stream.DataAvailable)
+            // The stream can be closed or reset at any point here, by the peer or by a reconnect
+            // or exit on the worker thread.
+            try
             {
-                try
+                stream.EndRead(ar);
+                while (stream.DataAvailable)
                 {
                     Int32 bytesChanged = stream.Read(myReadBuffer, 0, (int)myReadBuffer.Length);
                     _receivedData += System.Text.Encoding.ASCII.GetString(myReadBuffer, 0, bytesChanged);
-                }
-                catch (System.IO.IOException)
-                {
-                    _SocketInitiated = false;
-                    return;
-                }
-                catch (System.ObjectDisposedException)
-                {
-                    _SocketInitiated = false;
-                    return;
-                }
 
 
-                string[] strings = _receivedData.Split(new[] { "\n\n" }, StringSplitOptions.None);
-                _receivedData = "";
-                foreach (string s in strings)
-                {
-                    if (s.StartsWith("[") && s.EndsWith("]"))
+                    string[] strings = _receivedData.Split(new[] { "\n\n" }, StringSplitOptions.None);
+                    _receivedData = "";
+                    foreach (string s in strings)
                     {
-                        _parser.Decode(_spotID, s, out _spotID);
-                    }
-                    else if (s.Length > 0)
-                    {
-                        _receivedData += s;
+                        if (s.StartsWith("[") && s.EndsWith("]"))
+                        {
+                            _parser.Decode(_spotID, s, out _spotID);
+                        }
+                        else if (s.Length > 0)
+                        {
+                            _receivedData += s;
+                        }
                     }
                 }
             }
+            catch (System.IO.IOException)
+            {
+                _SocketInitiated = false;
+                return;
+            }
+            catch (System.ObjectDisposedException)
+            {
+                _SocketInitiated = false;
+                return;
+            }
             _lastMessageDT = DateTime.Now;
             _finishedReading = true;
-            stream.EndRead(ar);
         }
     }
 }

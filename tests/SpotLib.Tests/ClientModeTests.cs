@@ -13,8 +13,9 @@ namespace SpotLib.Tests
         {
             var buffer = new byte[4096];
             string received = "";
-            while (!received.EndsWith("\n\n"))
-                received += Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
+            int count;
+            while (!received.EndsWith("\n\n") && (count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                received += Encoding.ASCII.GetString(buffer, 0, count);
             return received;
         }
 
@@ -45,6 +46,16 @@ namespace SpotLib.Tests
                 Assert.True(spotEvents.TryTake(out online, 5000));
                 Assert.Equal(23, online.SpotId);
                 Assert.True(online.IsConnected);
+
+                // The Spot resets the connection: the config update whose write fails goes out on the next one.
+                client.LingerState = new LingerOption(true, 0);
+                client.Close();
+                Assert.True(api.SetRfidPower(23, 25));
+                using (TcpClient next = listener.AcceptTcpClient())
+                {
+                    next.GetStream().ReadTimeout = 5000;
+                    Assert.Contains("\"rfid_power_dbm\":25", Read(next.GetStream()));
+                }
 
                 api.DeInit();
                 Assert.False(api.IsInit);
