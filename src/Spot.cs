@@ -780,7 +780,7 @@ namespace SpotLib
                 }
 
                 Presence presence = new Presence();
-                presence.Init(Presence.InitType.Update, antennaPresence, payload);
+                try { presence.Init(Presence.InitType.Update, antennaPresence, payload); } catch (ArgumentException) { return; }
 
                 int presenceHash = presence.GetHashCode();
                 lock (_presenceDict)
@@ -838,7 +838,7 @@ namespace SpotLib
                 }
 
                 Presence presence = new Presence();
-                presence.Init(Presence.InitType.Delete, antennaPresence, payload);
+                try { presence.Init(Presence.InitType.Delete, antennaPresence, payload); } catch (ArgumentException) { return; }
 
                 int presenceHash = presence.GetHashCode();
                 lock (_presenceDict)

@@ -96,11 +96,12 @@ namespace SpotLib.Tests
         }
 
         [Fact]
-        public void StatusWithoutOnlineLeavesTheWorkerRunning()
+        public void StatusWithoutOnlineAndUnreadablePresencesLeaveTheWorkerRunning()
         {
             using (var device = new Device(18115))
             {
-                device.Post("['spot','update',{'reader_status':'ok','battery_voltage':'3.93'}]", Create);
+                string noTime = Presence("update", "000010a1").Replace(",'time_last':'2017-08-03T10:00:01Z'", "");
+                device.Post("['spot','update',{'reader_status':'ok','battery_voltage':'3.93'}]", noTime, noTime.Replace("update", "delete"), Create);
                 Assert.Equal("000010a0", device.Next<PresenceEvent>().Presence.Item.Code);
             }
         }
