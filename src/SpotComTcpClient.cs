@@ -64,8 +64,7 @@ namespace SpotLib
 
                 try
                 {
-                    int port = _serverPort;
-                    _client = new TcpClient(_serverAddress, port);
+                    _client = new TcpClient(_serverAddress, _serverPort);
 
                     _stream = _client.GetStream();
                     _stream.ReadTimeout = 5000;
@@ -93,11 +92,11 @@ namespace SpotLib
                     //if there is something to read, read it
                     if (_stream.CanRead && _finishedReading && _stream.DataAvailable)
                     {
-                        Byte[] myReadBuffer = new Byte[0];
+                        Byte[] emptyBuffer = new Byte[0];
                         _finishedReading = false;
                         try
                         {
-                            _stream.BeginRead(myReadBuffer, 0, myReadBuffer.Length, new AsyncCallback(ReadCallback), _stream);
+                            _stream.BeginRead(emptyBuffer, 0, emptyBuffer.Length, new AsyncCallback(ReadCallback), _stream);
                         }
                         catch (System.IO.IOException)
                         {
@@ -185,8 +184,8 @@ namespace SpotLib
                 stream.EndRead(ar);
                 while (stream.DataAvailable)
                 {
-                    Int32 bytesChanged = stream.Read(myReadBuffer, 0, (int)myReadBuffer.Length);
-                    _receivedData += System.Text.Encoding.ASCII.GetString(myReadBuffer, 0, bytesChanged);
+                    Int32 bytesRead = stream.Read(myReadBuffer, 0, myReadBuffer.Length);
+                    _receivedData += System.Text.Encoding.ASCII.GetString(myReadBuffer, 0, bytesRead);
 
 
                     string[] strings = _receivedData.Split(new[] { "\n\n" }, StringSplitOptions.None);

@@ -18,9 +18,9 @@ namespace SpotLib
 
         HttpListener _listener;
 
-        public SpotComTcpServer(ref ConcurrentQueue<SpotMessage> receivedMessageQueue, ref ConcurrentQueue<SpotMessage> messageQueue, int _listenerPort = 8080) : base("SpotComTcpServer")
+        public SpotComTcpServer(ref ConcurrentQueue<SpotMessage> receivedMessageQueue, ref ConcurrentQueue<SpotMessage> messageQueue, int listenerPort = 8080) : base("SpotComTcpServer")
         {
-            this._listenerPort = _listenerPort;
+            this._listenerPort = listenerPort;
 
             _parser = new SpotProtocolParser(ref receivedMessageQueue);
             _messageQueue = messageQueue;
@@ -151,9 +151,9 @@ namespace SpotLib
                 int spotId;
                 Boolean isInt = Int32.TryParse(urlParts[3], out spotId);
 
-                if (spotId != 0 && isInt as Boolean? == true)
+                if (spotId != 0 && isInt)
                 {
-                    dynamic requestString = null;
+                    string requestString = null;
                     try
                     {
                         using (StreamReader reader = new StreamReader(context.Request.InputStream))
@@ -167,7 +167,7 @@ namespace SpotLib
                         return;
                     }
 
-                    if (requestString != null && requestString as string != null)
+                    if (requestString != null)
                     {
                         _parser.Decode(spotId, requestString, out newSpotID);
                         // The reply goes to the ID the body's spot create gave, if it gave another.

@@ -129,14 +129,14 @@ namespace SpotLib
             break;
           }
 
-          if (decoded != null && ((JToken)decoded).Type == JTokenType.Array)
+          if (decoded != null && decoded.Type == JTokenType.Array)
           {
             // Array structure should be: [resource, action, payload];
-            if (((JToken)decoded).Count() == 3)
+            if (decoded.Count() == 3)
             {
-              var res = ((JToken)decoded)[0];
-              var act = ((JToken)decoded)[1];
-              var pay = ((JToken)decoded)[2];
+              var res = decoded[0];
+              var act = decoded[1];
+              var pay = decoded[2];
 
               if (res.Type == JTokenType.String && act.Type == JTokenType.String)
               {
