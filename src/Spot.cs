@@ -29,9 +29,9 @@ namespace SpotLib
         private DateTime _presencesLockTime;
 
         /// <summary> Constructor without multi-spot support </summary>
-        public Spot(int Id, IApiEventProducer apiEvent)
+        public Spot(int id, IApiEventProducer apiEvent)
         {
-            _id = Id;
+            _id = id;
             _apiEvent = apiEvent;
             _isOnline = false;
             _firmwareVersion = "";
@@ -769,7 +769,7 @@ namespace SpotLib
             {   // Payload from spot is valid
                 _timeUpdated = DateTime.Now;
 
-                bool createdBecauseNotFound = false;
+                bool existingPresenceFound = false;
 
                 if (antennaPresence == false) // message is not ant_presence
                 {
@@ -787,9 +787,7 @@ namespace SpotLib
                 {
                     if (_presenceDict.ContainsKey(presenceHash))
                     {   // Existing presence found, modifies the found presence
-                        // Despite its name, this flag is true when the presence was found and
-                        // updated; false leads to it being created below.
-                        createdBecauseNotFound = true;
+                        existingPresenceFound = true;
                         Presence existingPresence = _presenceDict[presenceHash];
                         existingPresence.Proximity = presence.Proximity;
                         existingPresence.TimeLast = presence.TimeLast;
@@ -810,7 +808,7 @@ namespace SpotLib
                     }
                 }
 
-                if (createdBecauseNotFound == false)
+                if (existingPresenceFound == false)
                 {   // If existing presence was not found, create it
                     // An update for a tag not in the list is treated as a create, so the API still
                     // receives the presence; this runs outside the lock because the create takes
