@@ -170,18 +170,7 @@ namespace SpotLib
       }
       else
       {
-        if (payload["technology"] != null)
-        {
-          Item.Code = (string)payload["code"];
-          Item.SetCodeTypeFromString((string)payload["type"]);
-          Item.SetCodeProtocolFromString((string)payload["protocol"]);
-          Item.SetCodeTechnologyFromString((string)payload["technology"]);
-        }
-        else
-        {
-          Item.Code = (string)payload["item_code"];
-          Item.SetCodeTypeFromString((string)payload["item_codetype"]);
-        }
+        Item.Init(payload);
 
         if (type == InitType.Create)
         {
